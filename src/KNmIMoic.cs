@@ -15,7 +15,7 @@ namespace KNmIMoicBD
     {
         /// <summary>
         /// Null until Set_Appserver runs, so every call before it fails inside the try and surfaces
-        /// as a COMException. Replaced, not closed, when InicializaServer reconnects.
+        /// as a COMException. Aborted and replaced when InicializaServer reconnects.
         /// </summary>
         private ServiceReference.IAppServerService com;
         /// <summary>
@@ -83,9 +83,8 @@ namespace KNmIMoicBD
             try
             {
                 object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref p, ref OwnerData);
-                // Params is overwritten with an empty string on success, so values the server
-                // returns in p never reach the caller.
-                Params = "";
+                // Params receives p as the server returns it, output parameter values included.
+                Params = p;
                 return result;
             }
             catch (System.ServiceModel.FaultException ex)
@@ -96,14 +95,14 @@ namespace KNmIMoicBD
             {
                 InicializaServer();
                 object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref p, ref OwnerData);
-                Params = "";
+                Params = p;
                 return result;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
                 object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref p, ref OwnerData);
-                Params = "";
+                Params = p;
                 return result;
             }
             catch (Exception ex)
@@ -323,15 +322,16 @@ namespace KNmIMoicBD
 
         /// <summary>
         /// Rebuilds the channel from the stored arguments and repeats the stored login. Result 1 is
-        /// treated as failure and thrown with the server's error text; a 0 from a failed login does
-        /// not throw, so the retry that follows runs on the new channel anyway.
+        /// treated as failure and thrown with the server's error text, and so is a login that failed
+        /// on a communication failure or timeout, which ProgramLogin returns as 0 with the integer
+        /// 0 in place of the data.
         /// </summary>
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
             // Login must follow the new channel because the contract requires a session, and a new
             // channel starts without the old login.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
             }
@@ -342,7 +342,8 @@ namespace KNmIMoicBD
             g_valueA = valueA;
             g_valueB = valueB;
 
-            // The previous channel is dropped without Close or Abort.
+            // The previous channel is aborted, not closed: after a failure Close could wait or throw.
+            if (com != null) ((System.ServiceModel.IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerService>(valueA, valueB).Channel;
         }
 

@@ -67,13 +67,13 @@ namespace KNmIMoicBD.Tests
         }
 
         [Fact]
-        public void AS_GetRecords_SendsItsArgumentsAndClearsParams()
+        public void AS_GetRecords_SendsItsArgumentsAndReturnsParams()
         {
             object param = new object[] { "a", 2 }, owner = "own";
             int recs;
             Assert.Equal("{dspEmpleados, -1, 0, select 1, {a, 2}, own}", app.AS_GetRecords("dspEmpleados", -1, out recs, 0, "select 1", ref param, ref owner));
             Assert.Equal(2, recs);
-            Assert.Equal("", param);
+            Assert.Equal(new object[] { "a", 2 }, param);
         }
 
         [Fact]
