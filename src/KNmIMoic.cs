@@ -256,9 +256,8 @@ namespace KNmIMoicBD
                 // data InicializaServer will reuse.
                 g_data_in = p_data_in;
 
-                object[] pObject = (object[])p_data_in;
                 object[] dataOut;
-                int result = com.ProgramLogin(pObject, out dataOut, out p_txtError);
+                int result = com.ProgramLogin((object[])p_data_in, out dataOut, out p_txtError);
                 p_data_out = dataOut;
                 return result;
             }
@@ -424,9 +423,8 @@ namespace KNmIMoicBD
             {
                 // A non-array argument fails this cast inside the try and is reported as an
                 // InvalidCastException COMException.
-                object[] par = (object[])pArrPrograma;
                 object[] dataOut;
-                com.BuscarPathProgramaArreglo(par, pStParams, pStTipUsua, pStCodUsua, out dataOut);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out dataOut);
                 pDataOUT = dataOut;
             }
             catch (System.ServiceModel.FaultException ex)
@@ -451,8 +449,7 @@ namespace KNmIMoicBD
         {
             try
             {
-                object[] par = (object[])pDataIN;
-                return com.GenerarRMT(par);
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -476,8 +473,7 @@ namespace KNmIMoicBD
         {
             try
             {
-                object[] par = (object[])pDataIN;
-                com.AsignaEmpresa(par);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -499,13 +495,11 @@ namespace KNmIMoicBD
 
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
-            object[] par;
             object[] dataOut;
             int result;
             try
             {
-                par = (object[])pDataIN;
-                result = com.EjecutarSQL(par, out dataOut, out pStError);
+                result = com.EjecutarSQL((object[])pDataIN, out dataOut, out pStError);
                 pDataOUT = dataOut;
                 return result;
             }
@@ -515,19 +509,16 @@ namespace KNmIMoicBD
             }
             catch (System.ServiceModel.CommunicationException)
             {
-                // Retries once after reconnecting. pDataIN is cast again because par is not
-                // definitely assigned if the first cast was what threw.
+                // Retries once after reconnecting.
                 InicializaServer();
-                par = (object[])pDataIN;
-                result = com.EjecutarSQL(par, out dataOut, out pStError);
+                result = com.EjecutarSQL((object[])pDataIN, out dataOut, out pStError);
                 pDataOUT = dataOut;
                 return result;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                par = (object[])pDataIN;
-                result = com.EjecutarSQL(par, out dataOut, out pStError);
+                result = com.EjecutarSQL((object[])pDataIN, out dataOut, out pStError);
                 pDataOUT = dataOut;
                 return result;
             }
